@@ -1,5 +1,4 @@
 using DicomFileAPI;
-using NovelDicomInfoNS;
 using NovelImageObjectNS;
 using NovelPathHelper;
 using ShareLibraryWPF;

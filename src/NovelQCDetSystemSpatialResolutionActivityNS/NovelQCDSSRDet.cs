@@ -1,13 +1,10 @@
 using NovelImageInterface;
 using NovelProtocolInterface;
-using NovelQCGeneralActivity.UINS;
 using NovelQCGeneralControl;
-using NovelQCGeneralOperation;
 using ShareLibraryWPF;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Xceed.Wpf.Toolkit.PropertyGrid;
 using System.Windows.Controls.Primitives;
 
 namespace NovelQCDetSystemSpatialResolutionActivityNS

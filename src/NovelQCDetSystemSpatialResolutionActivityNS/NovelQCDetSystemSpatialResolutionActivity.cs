@@ -3,7 +3,6 @@ using NovelImageInterface;
 using NovelImageObjectNS;
 using NovelPathHelper;
 using NovelProtocolInterface;
-using NovelDicomInfoNS;
 using ShareLibraryWPF;
 using System;
 using System.IO;

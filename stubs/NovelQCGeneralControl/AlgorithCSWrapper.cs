@@ -62,7 +62,6 @@ namespace AlgorithCSWrapper
             if (!s_outputSize.ContainsKey(handle))
                 return ErrorHandle;
             Dictionary<string, string> param;
-            float[] fXImage, fYImage;
             int nWidth, nHeight;
             long nOffset;
             float fPixelSizeX, fPixelSizeY, fUFOVX, fUFOVY;
@@ -83,8 +82,8 @@ namespace AlgorithCSWrapper
             {
                 return ErrorParam;
             }
-            fXImage = ReadRawImage(param["RawFrameDataXPath"], nOffset, nWidth * nHeight);
-            fYImage = ReadRawImage(param["RawFrameDataYPath"], nOffset, nWidth * nHeight);
+            float[] fXImage = ReadRawImage(param["RawFrameDataXPath"], nOffset, nWidth * nHeight);
+            float[] fYImage = ReadRawImage(param["RawFrameDataYPath"], nOffset, nWidth * nHeight);
             if (fXImage == null || fYImage == null)
                 return ErrorRawData;
 

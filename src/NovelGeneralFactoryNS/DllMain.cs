@@ -14,10 +14,9 @@ namespace NovelGeneralFactoryNS
         public INovelGeneralCreator CreateGFCreator()
         {
             //这里需要new出在你自己的生成器对象(继承自INovelGeneralCreator)
-            INovelGeneralCreator gcreator = new NovelQCDetSystemSpatialResolutionActivityNS.NovelGFCreator();
             // The returned creator is the only way the host reaches this assembly's activity;
             // CreateObject builds it by class name.
-            return gcreator;
+            return new NovelGFCreator();
         }
     }
 }

@@ -198,7 +198,7 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             }
             catch (Exception exp)
             {
-                MessageBox.Show($"系统空间分辨率参数文件读写异常，{exp.Message:S}");
+                MessageBox.Show($"系统空间分辨率参数文件读写异常，{exp.Message}");
                 return false;
             }
             return true;

@@ -64,7 +64,7 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
         }
         public void Release()
         {
-            bool bRes = AlgorithCSWrapper.AlgorithWrapper.UnloadAlgorith(m_Algorithm);
+            AlgorithCSWrapper.AlgorithWrapper.UnloadAlgorith(m_Algorithm);
             m_Algorithm = IntPtr.Zero;
         }
         /// <summary>
@@ -84,7 +84,7 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             // The isotope, date and collimator shown in results are taken from the X image only.
             DcmFun.GetIsotopHalfLifeToS(instInputX, ref strHalfLifetoS);
             DssrResults.strIsotope = strHalfLifetoS;
-            DssrResults.dtQC = Utils2020.utils.getAcquisitionDateTime(instInputX);
+            DssrResults.dtQC = utils.getAcquisitionDateTime(instInputX);
             DssrResults.strCollType = DcmFun.GetCollimatorName(instInputX);
             Debug.WriteLine("SetSpatialResolutionData End");
         }
@@ -104,11 +104,9 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
                 return false;
             if ( !SaveInputDataFile(m_dssrParam.strRawFrameDataYPath, m_instInputY, m_dssrParam.rotateParam.fRotateAngleY) )
                 return false;
-            string input = strParFilePath;
-            string output = "";
             // The algorithm reads the .par file, which names the two raw files, so both must be
             // written before this call.
-            int nRes = AlgorithCSWrapper.AlgorithWrapper.Calculate(m_Algorithm, input, output);
+            int nRes = AlgorithCSWrapper.AlgorithWrapper.Calculate(m_Algorithm, strParFilePath, "");
             if ( nRes != st_AlgorithType.nFinshCode )//计算失败
             {
                 return false;
@@ -120,7 +118,7 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             int nLength = Marshal.SizeOf(fResult[0]) * 2;	//float是4个字节，存储输出结果的
             IntPtr ptrParam = IntPtr.Zero;
             int nSize = 0;//返回 内存字节长度
-            nRes = AlgorithCSWrapper.AlgorithWrapper.GetOutput(m_Algorithm, ref ptrParam, ref nSize);
+            AlgorithCSWrapper.AlgorithWrapper.GetOutput(m_Algorithm, ref ptrParam, ref nSize);
             bool bCalculateSpatialResolution = false;
             if ( nSize == nLength )
             {
@@ -254,8 +252,8 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             // Row-major 3x3 rotation matrix about the origin; the translation terms are zero.
             double[] dstMagInfo = new double[9];
             //旋转仿射矩阵
-            double ct = Math.Cos(Convert.ToDouble(fAngle * Math.PI / 180));
-            double st = Math.Sin(Convert.ToDouble(fAngle * Math.PI / 180));
+            double ct = Math.Cos(fAngle * Math.PI / 180);
+            double st = Math.Sin(fAngle * Math.PI / 180);
             dstMagInfo[0] = ct;
             dstMagInfo[1] = -st;
             dstMagInfo[2] = 0;
@@ -268,11 +266,8 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
 
             IntPtr origBuffer = Marshal.AllocHGlobal(nHeight * nWidth * sizeof(ushort));
             byte[] origArray = new byte[nHeight * nWidth * sizeof(ushort)];
-            System.Buffer.BlockCopy(OriImageData, 0, origArray, 0, origArray.Length);
+            Buffer.BlockCopy(OriImageData, 0, origArray, 0, origArray.Length);
             Marshal.Copy(origArray, 0, origBuffer, nHeight * nWidth * sizeof(ushort));
-
-            byte[] origArrayFromIntptr = new byte[nHeight * nWidth * sizeof(ushort)];
-            Marshal.Copy(origBuffer, origArrayFromIntptr, 0, nHeight * nWidth * sizeof(ushort));
 
             IntPtr runBuffer = Marshal.AllocHGlobal(nHeight * nWidth * sizeof(ushort));
             // 72 bytes holds the nine doubles of the matrix.
@@ -280,11 +275,11 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             Marshal.Copy(dstMagInfo, 0, dstMag, 9);
             // The bool result is ignored; whatever runBuffer holds is copied out as the rotated
             // image.
-            bool bTransform = ImageTransform(origBuffer, nWidth, nHeight, sizeof(ushort), runBuffer, nWidth, nHeight, dstMag);
+            ImageTransform(origBuffer, nWidth, nHeight, sizeof(ushort), runBuffer, nWidth, nHeight, dstMag);
 
             byte[] runArray = new byte[nHeight * nWidth * sizeof(ushort)];
             Marshal.Copy(runBuffer, runArray, 0, nHeight * nWidth * sizeof(ushort));//如果从runArray拷贝会报错
-            System.Buffer.BlockCopy(runArray, 0, rotatedImageData, 0, runArray.Length);
+            Buffer.BlockCopy(runArray, 0, rotatedImageData, 0, runArray.Length);
 
             // All three native buffers are freed here, so an exception above would leak them.
             Marshal.FreeHGlobal(runBuffer);

@@ -93,7 +93,7 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             // panel, paired with inputs 0 to 3.
             INovelGeneralImageViewController[] AllImageViewControllers = { NovelQCDSSRDet1Panel.QCYImagePanel.ImageViewController,NovelQCDSSRDet1Panel.QCXImagePanel.ImageViewController,NovelQCDSSRDet2Panel.QCYImagePanel.ImageViewController,NovelQCDSSRDet2Panel.QCXImagePanel.ImageViewController
             };
-            for ( int i = 0; i < AllImageViewControllers.Count(); i++ )
+            for ( int i = 0; i < AllImageViewControllers.Length; i++ )
             {
                 AllImageViewControllers[i].ClearImageContainers();
                 // Throws if fewer than four instances were loaded.
@@ -112,14 +112,12 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             {
                 return;
             }
-            DssrResultsParam Det1Results = NovelQCDSSRDet1Panel.CurrentProcessUnit.DssrResults;
-            DssrResultsParam Det2Results = NovelQCDSSRDet2Panel.CurrentProcessUnit.DssrResults;
             NovelQCDSSRDet[] Dets = { NovelQCDSSRDet1Panel, NovelQCDSSRDet2Panel };
-            for ( int i = 0; i < Dets.Count(); i++ )
+            for ( int i = 0; i < Dets.Length; i++ )
             {
                 Dets[i].QCValueTable.SetValueData("DetectorName", $"探测器{i + 1}");
                 // The shown time is when the panel updates, not the acquisition time.
-                Dets[i].QCValueTable.SetValueData("QCTime", $"{DateTime.Now.ToString()}");
+                Dets[i].QCValueTable.SetValueData("QCTime", DateTime.Now.ToString());
             }
 
         }

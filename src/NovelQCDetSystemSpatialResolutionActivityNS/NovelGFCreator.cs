@@ -30,8 +30,7 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
                 //在这里需要new你自己的Activity出来
                 case "NovelQCDetSystemSpatialResolutionActivity":
                     // Names not listed in SupportClassNames make CreateObject return null.
-                    NovelGeneralActivity.NovelGeneralActivity newSRActivity = new NovelQCDetSystemSpatialResolutionActivity();
-                    objCreated = newSRActivity;
+                    objCreated = new NovelQCDetSystemSpatialResolutionActivity();
                     break;
                 default:
                     break;

@@ -202,7 +202,7 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             QCValueTable.SetValueData("DetectorName", strDetName);
             QCValueTable.SetValueData("IsotopeName", results.strIsotope);
             QCValueTable.SetValueData("QCTime", results.dtQC.ToString());
-            QCValueTable.SetValueData("CollType", results.strCollType.ToString());
+            QCValueTable.SetValueData("CollType", results.strCollType);
 
             // This runs before UpdateResults, so the visible rows and the row the results go into
             // use the same collimator type.

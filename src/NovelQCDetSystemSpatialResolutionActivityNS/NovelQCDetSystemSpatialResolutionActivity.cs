@@ -111,8 +111,7 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
                     {
                         for ( int i = 0; i < Inputers.Count; i++ )
                         {
-                            NovelInstance? inputInst = Inputers[i].DataSource.DataBody as NovelInstance;
-                            m_listOriImageInst.Add(inputInst);
+                            m_listOriImageInst.Add(Inputers[i].DataSource.DataBody as NovelInstance);
                         }
                     }
                     m_dssrFirstDetProcessUnit.SetSpatialResolutionData(m_listOriImageInst[0], m_listOriImageInst[1], 1);

@@ -118,20 +118,20 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             // Write parameters into ".par" file
             try
             {
-                using (StreamReader operation_file = new StreamReader(strTemplatePath, Encoding.Default))
+                using (StreamReader template_file = new StreamReader(strTemplatePath, Encoding.Default))
                 {
                     using (StreamWriter output_file = new StreamWriter(strFilePath))
                     {
-                        string strOrignalString;
-                        while (!operation_file.EndOfStream)
+                        string strOriginalString;
+                        while (!template_file.EndOfStream)
                         {
                             //Fetch oringal string line by line
                             bool isSettingString = false;
                             // Each template line is either replaced by one key line or copied
                             // unchanged, so template order and comments survive.
-                            strOrignalString = operation_file.ReadLine();//一行字符串作为一个单位
+                            strOriginalString = template_file.ReadLine();//一行字符串作为一个单位
                             string strbuffer;
-                            strbuffer = strOrignalString.Trim(' ');
+                            strbuffer = strOriginalString.Trim(' ');
                             // The first key contained in the line wins, so a key that is a
                             // substring of a later key would shadow it; the current keys do not
                             // overlap.
@@ -186,13 +186,13 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
                             }
                             if (!isSettingString)
                             {
-                                output_file.WriteLine(strOrignalString);
+                                output_file.WriteLine(strOriginalString);
                             }
                         }
                         // Close every file
                         output_file.Flush();
                         output_file.Close();
-                        operation_file.Close();
+                        template_file.Close();
                     }
                 }
             }

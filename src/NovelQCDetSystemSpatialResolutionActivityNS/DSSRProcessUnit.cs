@@ -80,10 +80,10 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             m_instInputY = instInputY;
             m_nDetNum = nDetNum;
             DssrResults.nDetectorSn = m_nDetNum;
-            string strHalfLifetoS = string.Empty;
+            string strIsotope = string.Empty;
             // The isotope, date and collimator shown in results are taken from the X image only.
-            DcmFun.GetIsotopHalfLifeToS(instInputX, ref strHalfLifetoS);
-            DssrResults.strIsotope = strHalfLifetoS;
+            DcmFun.GetIsotopHalfLifeToS(instInputX, ref strIsotope);
+            DssrResults.strIsotope = strIsotope;
             DssrResults.dtQC = utils.getAcquisitionDateTime(instInputX);
             DssrResults.strCollType = DcmFun.GetCollimatorName(instInputX);
             Debug.WriteLine("SetSpatialResolutionData End");
@@ -181,20 +181,20 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
                 return false;
             }
             // The frames are assumed to be split evenly across detectors in this instance.
-            List<NMDetectorItem> lsDetectCount = inst.nMDetectorModule.listDetectorInfoSQ;
+            List<NMDetectorItem> lsDetectors = inst.nMDetectorModule.listDetectorInfoSQ;
             int nDetectNum = m_nDetNum;
-            if ( 1 == lsDetectCount.Count)
+            if ( 1 == lsDetectors.Count)
             {
                 // A single-detector instance must be read as detector 1 even for the second unit,
                 // or the frames selected are empty.
                 nDetectNum = 1;//只有1个探测器时计算但实际探测器序号为2，不匹配导致图像为黑
             }
-            ushort nRow = inst.Width;
-            ushort nColumn = inst.Height;
+            ushort nWidth = inst.Width;
+            ushort nHeight = inst.Height;
             // Frames per detector; e.g. 4 frames with 2 detectors gives 2 frames, each
-            // nRow*nColumn pixels.
-            long nLength = inst.GetFrameCount() / lsDetectCount.Count;//每个探测器数据长度 = 总长度 / 探测器数量
-            int nSingleDetGrayNum = Convert.ToInt32(nRow * nColumn * nLength);
+            // nWidth*nHeight pixels.
+            long nLength = inst.GetFrameCount() / lsDetectors.Count;//每个探测器数据长度 = 总长度 / 探测器数量
+            int nSingleDetGrayNum = Convert.ToInt32(nWidth * nHeight * nLength);
             List<NovelFrame> lsFrame = inst.GetFrame_NM(-1, nDetectNum);
             if ( lsFrame == null || lsFrame.Count == 0 )
             {
@@ -203,23 +203,23 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             ushort[] array = new ushort[nSingleDetGrayNum];
             for ( int j = 0; j < nLength; j++ )
             {
-                ushort[] fGrayData = lsFrame[j].GetPixelData<ushort>();
-                if ( fGrayData is null )
+                ushort[] grayData = lsFrame[j].GetPixelData<ushort>();
+                if ( grayData is null )
                     return false;
-                for ( int i = 0; i < nRow * nColumn; ++i )
+                for ( int i = 0; i < nWidth * nHeight; ++i )
                 {
-                    array[j * nRow * nColumn + i] = fGrayData[i];
+                    array[j * nWidth * nHeight + i] = grayData[i];
                 }
             }
 
-            float[] fArrRinclude0XY = new float[nSingleDetGrayNum];
-            ushort[] roatedArray = new ushort[nSingleDetGrayNum];
-            // Rotation uses only the first nRow*nColumn pixels, so a multi-frame detector keeps
+            float[] fArrRotatedData = new float[nSingleDetGrayNum];
+            ushort[] rotatedArray = new ushort[nSingleDetGrayNum];
+            // Rotation uses only the first nWidth*nHeight pixels, so a multi-frame detector keeps
             // its other frames unrotated and zero in the output.
-            RotateFrameData(ref roatedArray, array, nRow, nColumn, fRotateAngle);
+            RotateFrameData(ref rotatedArray, array, nWidth, nHeight, fRotateAngle);
             for ( int i = 0; i < nSingleDetGrayNum; ++i )
             {
-                fArrRinclude0XY[i] = roatedArray[i];
+                fArrRotatedData[i] = rotatedArray[i];
             }
             //判断文件是否存在
             if ( !File.Exists(strFilePath) )
@@ -228,7 +228,7 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
                     = new BinaryWriter(File.Open(strFilePath, FileMode.Create));
                 // Each pixel is stored as a 4-byte float, e.g. 128x128 pixels give 65536 bytes.
                 byte[] btToSave = new byte[nSingleDetGrayNum * 4];
-                Buffer.BlockCopy(fArrRinclude0XY, 0, btToSave, 0, btToSave.Length);
+                Buffer.BlockCopy(fArrRotatedData, 0, btToSave, 0, btToSave.Length);
                 buffer.Write(btToSave);
             }
             return true;
@@ -250,19 +250,19 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
                 return false;
             }
             // Row-major 3x3 rotation matrix about the origin; the translation terms are zero.
-            double[] dstMagInfo = new double[9];
+            double[] affineMatrix = new double[9];
             //旋转仿射矩阵
             double ct = Math.Cos(fAngle * Math.PI / 180);
             double st = Math.Sin(fAngle * Math.PI / 180);
-            dstMagInfo[0] = ct;
-            dstMagInfo[1] = -st;
-            dstMagInfo[2] = 0;
-            dstMagInfo[3] = st;
-            dstMagInfo[4] = ct;
-            dstMagInfo[5] = 0;
-            dstMagInfo[6] = 0;
-            dstMagInfo[7] = 0;
-            dstMagInfo[8] = 1;
+            affineMatrix[0] = ct;
+            affineMatrix[1] = -st;
+            affineMatrix[2] = 0;
+            affineMatrix[3] = st;
+            affineMatrix[4] = ct;
+            affineMatrix[5] = 0;
+            affineMatrix[6] = 0;
+            affineMatrix[7] = 0;
+            affineMatrix[8] = 1;
 
             IntPtr origBuffer = Marshal.AllocHGlobal(nHeight * nWidth * sizeof(ushort));
             byte[] origArray = new byte[nHeight * nWidth * sizeof(ushort)];
@@ -271,11 +271,11 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
 
             IntPtr runBuffer = Marshal.AllocHGlobal(nHeight * nWidth * sizeof(ushort));
             // 72 bytes holds the nine doubles of the matrix.
-            IntPtr dstMag = Marshal.AllocHGlobal(72);
-            Marshal.Copy(dstMagInfo, 0, dstMag, 9);
+            IntPtr affineMatrixBuffer = Marshal.AllocHGlobal(72);
+            Marshal.Copy(affineMatrix, 0, affineMatrixBuffer, 9);
             // The bool result is ignored; whatever runBuffer holds is copied out as the rotated
             // image.
-            ImageTransform(origBuffer, nWidth, nHeight, sizeof(ushort), runBuffer, nWidth, nHeight, dstMag);
+            ImageTransform(origBuffer, nWidth, nHeight, sizeof(ushort), runBuffer, nWidth, nHeight, affineMatrixBuffer);
 
             byte[] runArray = new byte[nHeight * nWidth * sizeof(ushort)];
             Marshal.Copy(runBuffer, runArray, 0, nHeight * nWidth * sizeof(ushort));//如果从runArray拷贝会报错
@@ -284,7 +284,7 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             // All three native buffers are freed here, so an exception above would leak them.
             Marshal.FreeHGlobal(runBuffer);
             Marshal.FreeHGlobal(origBuffer);
-            Marshal.FreeHGlobal(dstMag);
+            Marshal.FreeHGlobal(affineMatrixBuffer);
 
             return true;
         }

@@ -178,20 +178,20 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             // One log file per day under the application's Log folder; each call opens, appends
             // one line and closes it.
             string path = AppDomain.CurrentDomain.BaseDirectory + "Log"; //日志存储文件夹路径
-            string strTime = DateTime.Now.ToString("yyyyMMdd") + ".txt"; //日志存储文件名
-            strTime = path + "\\" + strTime;
+            string strLogFile = DateTime.Now.ToString("yyyyMMdd") + ".txt"; //日志存储文件名
+            strLogFile = path + "\\" + strLogFile;
             if ( !Directory.Exists(path) )
             {
                 Directory.CreateDirectory(path);
             }
             FileStream fs;
-            if ( File.Exists(strTime) )
+            if ( File.Exists(strLogFile) )
             {
-                fs = new FileStream(strTime, FileMode.Append, FileAccess.Write);
+                fs = new FileStream(strLogFile, FileMode.Append, FileAccess.Write);
             }
             else
             {
-                fs = new FileStream(strTime, FileMode.Create, FileAccess.Write);
+                fs = new FileStream(strLogFile, FileMode.Create, FileAccess.Write);
             }
             StreamWriter streamWriter = new StreamWriter(fs);
             streamWriter.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " --- " + strLog);

@@ -115,7 +115,7 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             float[] fResult = new float[2];//存储计算好的系统空间分辨率
             // The output must be exactly two floats, 8 bytes (FWHM then FWTM); any other size
             // leaves the previous results untouched and returns false.
-            int nLength = Marshal.SizeOf(fResult[0]) * 2;	//float是4个字节，存储输出结果的
+            int nLength = Marshal.SizeOf(fResult[0]) * fResult.Length;	//float是4个字节，存储输出结果的
             IntPtr ptrParam = IntPtr.Zero;
             int nSize = 0;//返回 内存字节长度
             AlgorithCSWrapper.AlgorithWrapper.GetOutput(m_Algorithm, ref ptrParam, ref nSize);
@@ -123,7 +123,7 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             if ( nSize == nLength )
             {
                 bCalculateSpatialResolution = true;
-                Marshal.Copy(ptrParam, fResult, 0, 2);
+                Marshal.Copy(ptrParam, fResult, 0, fResult.Length);
                 DssrResults.fFWHM = fResult[0];
                 DssrResults.fFWTM = fResult[1];
             }
@@ -270,9 +270,8 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             Marshal.Copy(origArray, 0, origBuffer, nHeight * nWidth * sizeof(ushort));
 
             IntPtr runBuffer = Marshal.AllocHGlobal(nHeight * nWidth * sizeof(ushort));
-            // 72 bytes holds the nine doubles of the matrix.
-            IntPtr affineMatrixBuffer = Marshal.AllocHGlobal(72);
-            Marshal.Copy(affineMatrix, 0, affineMatrixBuffer, 9);
+            IntPtr affineMatrixBuffer = Marshal.AllocHGlobal(affineMatrix.Length * sizeof(double));
+            Marshal.Copy(affineMatrix, 0, affineMatrixBuffer, affineMatrix.Length);
             // The bool result is ignored; whatever runBuffer holds is copied out as the rotated
             // image.
             ImageTransform(origBuffer, nWidth, nHeight, sizeof(ushort), runBuffer, nWidth, nHeight, affineMatrixBuffer);

@@ -68,16 +68,16 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
         {
             switch ( updateContent )
             {
-                case "Update_Image":
+                case NovelQCDetSystemSpatialResolutionActivity.ActivityCommandDefine.UpdateImage:
                     LoadImage();
                     break;
-                case "Update_QCResult":
+                case NovelQCDetSystemSpatialResolutionActivity.ActivityCommandDefine.UpdateQCResult:
                     UpdateQCResult();
                     break;
-                case "Update_Det1QCResult":
+                case NovelQCDetSystemSpatialResolutionActivity.ActivityCommandDefine.UpdateDet1QCResult:
                     UpdateDet1QCResults();
                     break;
-                case "Update_Det2QCResult":
+                case NovelQCDetSystemSpatialResolutionActivity.ActivityCommandDefine.UpdateDet2QCResult:
                     UpdateDet2QCResults();
                     break;
             }

@@ -190,7 +190,7 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             if (null == ga)
                 return;
 
-            ga.OnCustomPanelCommand("ReCalc", null);
+            ga.OnCustomPanelCommand(NovelQCDetSystemSpatialResolutionActivity.ActivityCommandDefine.ReCalc_Command, null);
         }
 
         // 加载参数

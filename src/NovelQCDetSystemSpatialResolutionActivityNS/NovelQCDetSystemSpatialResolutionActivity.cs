@@ -165,7 +165,7 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
                 // for it.
                 RestartStep(1);
             }
-            if ( strCommandID != ActivityCommandDefine.ReCalc_Command )
+            else
                 _ActivityDisplayWidget.UpdatePanel(strCommandID);
             return base.OnCustomPanelCommand(strCommandID, value);
         }

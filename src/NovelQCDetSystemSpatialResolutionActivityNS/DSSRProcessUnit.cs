@@ -164,10 +164,7 @@ namespace NovelQCDetSystemSpatialResolutionActivityNS
             param.nOutputSelection = 0;
 
             strParFilePath = strParamPath + strTimeStamp + ".par";
-            // The bool result is not checked, so this method returns true even if the parameter
-            // file was not written.
-            DssrParam_InputFile.SaveDssr_InputFile(strParFilePath, param);
-            return true;
+            return DssrParam_InputFile.SaveDssr_InputFile(strParFilePath, param);
         }
 
         /// <summary>
